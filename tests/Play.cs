@@ -50,9 +50,14 @@ static class Play
         if (change != null)
             change(story);
         string dataPath = Directory.CreateTempSubdirectory().FullName;
+        Write(dataPath, story);
+        return dataPath;
+    }
+
+    public static void Write(string dataPath, Story story)
+    {
         using (FileStream file = File.Create(dataPath + "/savegame.dat"))
             new BinaryFormatter().Serialize(file, story);
-        return dataPath;
     }
 
     public static Story Saved(string dataPath)

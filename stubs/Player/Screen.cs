@@ -30,8 +30,11 @@ public class Screen
         Transform window = gm.displayWindow.transform;
         for (int i = 0; i < window.childCount; i++)
         {
+            // Hidden old messages are shown again when scrolling up brings them back
             GameObject item = window.GetChild(i).gameObject;
-            if (item.activeSelf && shown.Add(item))
+            if (!item.activeSelf)
+                shown.Remove(item);
+            else if (shown.Add(item))
                 ShowItem(item);
         }
         bool over = gm.ButtonAnimation.GetBool("GameOver");

@@ -83,7 +83,7 @@ namespace UnityEngine
 
         public void Pause()
         {
-            paused = isPlaying;
+            paused = paused || isPlaying;
             isPlaying = false;
         }
 
