@@ -259,6 +259,14 @@ public class GameManager : MonoBehaviour {
             {
                 buttonText.text = (answer.Split(new[] { "-&gt;" }, StringSplitOptions.None))[0];
             }
+            else if (answer.Contains("&lt;-"))
+            {
+                buttonText.text = (answer.Split(new[] { "&lt;-" }, StringSplitOptions.None))[1];
+            }
+            else if (answer.Contains("|"))
+            {
+                buttonText.text = answer.Split('|')[0];
+            }
             else
             {
                 buttonText.text = answer;
@@ -290,6 +298,14 @@ public class GameManager : MonoBehaviour {
             if (answer.Contains("-&gt;"))
             {
                 buttonText.text = (answer.Split(new[] { "-&gt;" }, StringSplitOptions.None))[0];
+            }
+            else if (answer.Contains("&lt;-"))
+            {
+                buttonText.text = (answer.Split(new[] { "&lt;-" }, StringSplitOptions.None))[1];
+            }
+            else if (answer.Contains("|"))
+            {
+                buttonText.text = answer.Split('|')[0];
             }
             else
             {
@@ -357,7 +373,7 @@ public class GameManager : MonoBehaviour {
             story.gameOver = false;
         }
 
-        StartCoroutine(DisplayPassage());
+        gameFlow = StartCoroutine(DisplayPassage());
     }
     
     #region Passage Animations
@@ -481,7 +497,7 @@ public class GameManager : MonoBehaviour {
             if (scrollElem.verticalScrollbar.value == 1 && passageWillReveal)
             {
                 // Display 10 objects at a time back into the scene
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < 10 && activeChildIndex > 0; i++)
                 {
                 GameObject revealingWindow = displayWindow.transform.GetChild(activeChildIndex - 1).gameObject;
                 if (!revealingWindow.activeInHierarchy)
@@ -597,9 +613,19 @@ public class GameManager : MonoBehaviour {
             BinaryFormatter bf = new BinaryFormatter();
             FileStream file = File.Open(Application.persistentDataPath + "/savegame.dat", FileMode.Open);
 
-            
-            story = (Story)bf.Deserialize(file);
-            file.Close();
+            try
+            {
+                story = (Story)bf.Deserialize(file);
+            }
+            catch
+            {
+                // A corrupt or incompatible save starts a new game
+                return false;
+            }
+            finally
+            {
+                file.Close();
+            }
             // Check version and re-import Twine dictionary
             if(story.version != gameVersion)
             {

@@ -92,9 +92,9 @@ public class Story
             passageToAdd.passageId = int.Parse(RegexFind("(?<=pid=\")(.*?)(?=\")", passage));
             passageToAdd.passageTitle = RegexFind("(?<=name=\")(.*?)(?=\")", passage);
 
-            // The body text runs from the first '>' to the first "[[". A passage without a link
-            // captures no text.
-            string[] stringArray = RegexFind(">(.*?)\\[\\[", passage).Split('\n');
+            // The body text runs from the first '>' to the first "[[", or to the end when the passage
+            // has no link.
+            string[] stringArray = RegexFind(">(.*?)(?:\\[\\[|$)", passage).Split('\n');
             foreach (string text in stringArray)
             {
                 passageToAdd.passageText.Add(text);
@@ -154,6 +154,16 @@ public class Story
         {
             // The target is the part after the arrow, e.g. "Go left-&gt;Cave" gives "Cave".
             nextID = link.Split(new string[] { "-&gt;" }, StringSplitOptions.None)[1];
+        }
+        else if (link.Contains("&lt;-"))
+        {
+            // The target is the part before a backward arrow, e.g. "Cave&lt;-Go left" gives "Cave".
+            nextID = link.Split(new string[] { "&lt;-" }, StringSplitOptions.None)[0];
+        }
+        else if (link.Contains("|"))
+        {
+            // The target is the part after a pipe, e.g. "Go left|Cave" gives "Cave".
+            nextID = link.Split('|')[1];
         }
         else
         {

@@ -55,13 +55,17 @@ public class JobTests
     [Fact]
     public void AnswerIsKeptMarkedJumpsBeepsAndSaves()
     {
-        string data = Play.Start();
+        // Both answers in the story format's other link forms: target<-text and text|target
+        string data = Play.Start(Play.SavedAt("INTRO", story => story.passageDict["INTRO"].passageLinks = new List<string> { "5&lt;-I hear you.", "Who is this?|5" }));
+        Play.Until(() => Play.Choices().Length > 0);
+        Assert.Equal(new[] { "I hear you.", "Who is this?" }, Play.Choices().Select(b => b.GetComponentInChildren<Text>().text));
         Assert.Contains("(sound: beep)", Play.Output(() => Play.Answer(1)));
         Assert.Equal(new[] { 0, 100 / 255f }, GameObject.Find("AnswerPanel(Clone)").GetComponentsInChildren<Image>().Select(a => a.color.a));
         Assert.Equal("5", Play.GM.story.currentPassage.passageTitle);
         Story saved = Play.Saved(data);
         Assert.Equal(new[] { "INTRO" }, saved.history);
         Assert.Equal("5", saved.savedPassage);
+        Assert.Equal(new[] { "I hear you.", "Who is this?" }, GameObject.Find("AnswerPanel(Clone)").GetComponentsInChildren<Text>().Select(t => t.text));
     }
 
     [Fact]
@@ -165,6 +169,13 @@ public class JobTests
         Play.Start(data);
         Assert.Equal("1.3.5", Play.GM.story.version);
         Play.Until(() => Play.Messages().Count == 6);
+
+        // A corrupt save starts a new game and is written over
+        File.WriteAllText(data + "/savegame.dat", "not a save");
+        Play.Start(data);
+        Assert.Equal("INTRO", Play.GM.story.currentPassage.passageTitle);
+        Play.Until(() => Play.Messages().Count == 1);
+        Assert.Equal("INTRO", Play.Saved(data).savedPassage);
     }
 
     [Fact]

@@ -13,13 +13,15 @@ public class RulesTests
         Story story = new Story("no such story", "1");
         story.ParsePassages(story.passageDict, new List<string>
         {
-            "pid=\"1\" name=\"Start\" tags=\"\">Hello\nIt is dark\n[[Go-&gt;Cave]]\n[[Start]]",
-            "pid=\"2\" name=\"Cave\" tags=\"\">Drip\n[[Start]]"
+            "pid=\"1\" name=\"Start\" tags=\"\">Hello\nIt is dark\n[[Cave&lt;-Go]]\n[[Start]]",
+            "pid=\"2\" name=\"Cave\" tags=\"\">Drip\n[[Start]]",
+            "pid=\"3\" name=\"End\" tags=\"\">The end\nGood night\n"
         });
         story.BeginStory("Start");
         Assert.Equal(new[] { "Hello", "It is dark" }, story.currentPassage.passageText);
         story.JumpToPassage(0);
         Assert.Equal("Cave", story.currentPassage.passageTitle);
+        Assert.Equal(new[] { "The end", "Good night" }, story.passageDict["End"].passageText);
 
         story.passageDict["Cave"].backgroundSFX[0].name = "rain";
         story.ParsePassages(story.passageDict, new List<string> { "pid=\"2\" name=\"Cave\" tags=\"\">Wet\n[[Start]]" });
