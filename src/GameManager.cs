@@ -125,7 +125,7 @@ public class GameManager : MonoBehaviour {
 
                 // Start Animation
                     Instantiate(typingAnimation, displayWindow.transform);
-                    float textPause = (float)(part.Length / 30 + 1.2f);    // 30 char/sec + 1.2 sec buffer
+                    float textPause = part.Length / 30 + 1.2f;    // 30 char/sec + 1.2 sec buffer
                     yield return new WaitForSeconds(textPause / textSpeed);    // Animation plays for min 1.2 seconds, then starts slowing text down
 
                 // End Animation, finish displaying a passage segment 
