@@ -68,11 +68,10 @@ public class Story
         string regexPattern = @"(?<=<tw-passagedata )(.*?)(?=</tw-passagedata>)";
         // Singleline lets a match run across line breaks. Group 1 holds the tag's attributes and
         // its body together.
-        var stringBuilderRegex = new Regex(regexPattern, RegexOptions.Singleline | RegexOptions.IgnoreCase);
-        for (Match m = stringBuilderRegex.Match(text); m.Success; m = m.NextMatch())
+        var passageRegex = new Regex(regexPattern, RegexOptions.Singleline | RegexOptions.IgnoreCase);
+        for (Match m = passageRegex.Match(text); m.Success; m = m.NextMatch())
         {
-            string value = m.Groups[1].ToString();
-            passageList.Add(value);
+            passageList.Add(m.Groups[1].ToString());
         }
         //parse the passages into dictionary
         passageDict = ParsePassages(passageDict, passageList);
@@ -103,8 +102,8 @@ public class Story
             // [[(.*?)->(.*?)]]   group 1 is text, group 2 is link
             // [[(.*?)]]		 group 1 is link and text
             string linkRegexPattern = @"\[\[(.*?)\]\]";
-            var stringBuilderRegex = new Regex(linkRegexPattern, RegexOptions.Singleline | RegexOptions.IgnoreCase);
-            for (Match m = stringBuilderRegex.Match(passage); m.Success; m = m.NextMatch())
+            var linkRegex = new Regex(linkRegexPattern, RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            for (Match m = linkRegex.Match(passage); m.Success; m = m.NextMatch())
             {
                 // The raw link text is kept, including any escaped "-&gt;" arrow; JumpToPassage
                 // splits it later.
@@ -135,8 +134,8 @@ public class Story
     //a simple regex find method
     public string RegexFind(string regexPattern, string element)
     {
-        var sbRegex = new Regex(regexPattern, RegexOptions.Singleline | RegexOptions.IgnoreCase);
-        var match = sbRegex.Match(element);
+        var regex = new Regex(regexPattern, RegexOptions.Singleline | RegexOptions.IgnoreCase);
+        var match = regex.Match(element);
         return match.Groups[1].ToString().TrimEnd();
     }
 
